@@ -22,7 +22,7 @@ namespace HydraDeployUI
         public static StringDictionary _args = new StringDictionary();
         public static TextWriterTraceListener logfile = null;  //Log File os have to put here for close
 
-        public static string exePath = System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
+        public static string exePath = Application.StartupPath;
 
         public NotifyIcon notifyIcon;  //显示在状态栏的图标
 
@@ -305,6 +305,7 @@ namespace HydraDeployUI
                 Program.logIt("object is " + sender);
 
                 //dispose
+                notifyIcon.Dispose();
                 base.Dispose();
             }
             catch (System.Exception ex)
