@@ -32,10 +32,10 @@ namespace HydraDeployUI
         {
             #region Mutex, only running single instance
             bool alreadyCreated = false;
-            //first check using OpenExisting
+            //create the mutex and learn in the same step whether it is new
             try
             {
-                _m = Mutex.OpenExisting("fd_hydraDeployUI_101613");
+                _m = new Mutex(true, "fd_hydraDeployUI_101613", out alreadyCreated);
             }
             catch (WaitHandleCannotBeOpenedException e)
             {
@@ -53,8 +53,6 @@ namespace HydraDeployUI
                 //close process
                 System.Environment.Exit(100000);
             }
-
-            _m = new Mutex(true, "fd_hydraDeployUI_101613");
             #endregion Mutex
 
             //use gdi+ ,display nice ,if present, win2000 is not surpport ,sorry!!!
