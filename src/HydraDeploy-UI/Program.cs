@@ -31,22 +31,22 @@ namespace HydraDeployUI
         private static void Main(string[] args)
         {
             #region Mutex, only running single instance
-            bool alreadyCreated = false;
+            bool createdNew = false;
             //create the mutex and learn in the same step whether it is new
             try
             {
-                _m = new Mutex(true, "fd_hydraDeployUI_101613", out alreadyCreated);
+                _m = new Mutex(true, "fd_hydraDeployUI_101613", out createdNew);
             }
             catch (WaitHandleCannotBeOpenedException e)
             {
-                alreadyCreated = true;
+                createdNew = true;
             }
             catch (System.Exception e)
             {
 
             }
 
-            if (!alreadyCreated)
+            if (!createdNew)
             {
                 //one instance is already running, so, we have to close
                 logIt("There is hydraDeployUI is running now");
