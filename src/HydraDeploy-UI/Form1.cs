@@ -49,10 +49,10 @@ namespace HydraDeployUI
             try
             {
                 //string directory 
-                string strDirecotry = System.Environment.GetEnvironmentVariable("APSTHOME");
+                string strDirectory = System.Environment.GetEnvironmentVariable("APSTHOME");
                 
                 //first check whether log file is bigger than 50M : remove
-                string strFile = Path.Combine(strDirecotry, "HydradeployUILog.txt");
+                string strFile = Path.Combine(strDirectory, "HydradeployUILog.txt");
                 if (File.Exists(strFile))
                 {
                     FileInfo f = new FileInfo(strFile);
@@ -91,7 +91,7 @@ namespace HydraDeployUI
             //get version for value
             string strVersion = string.Format("Version: {0}", Assembly.GetExecutingAssembly().GetName().Version.ToString());
 
-            showBallonTips(strVersion, 2000);
+            showBalloonTips(strVersion, 2000);
 
             //获得参数
             InstallContext arg = new InstallContext(null, args);
@@ -124,7 +124,7 @@ namespace HydraDeployUI
             {
                 //set ballong tips
                 string strVersion = string.Format("Version:{0}, Deploying", Assembly.GetExecutingAssembly().GetName().Version.ToString());
-                showBallonTips(strVersion, 10000);
+                showBalloonTips(strVersion, 10000);
 
                 StringBuilder sb = new StringBuilder();
 
@@ -213,7 +213,7 @@ namespace HydraDeployUI
         /// </summary>
         ///<param name="Message">气泡中显示的文字</param>
         ///<param name="timeout">气泡显示的时间</param>
-        public void showBallonTips(string Message, int timeout)
+        public void showBalloonTips(string Message, int timeout)
         {
             try
             {
@@ -225,16 +225,16 @@ namespace HydraDeployUI
             }
             catch (System.Exception e)
             {
-                Program.logIt("showBallonTips() failed with " + e);
+                Program.logIt("showBalloonTips() failed with " + e);
             }
         }
 
         /// <summary>
         /// close log file
         /// </summary>
-        private static void logFileClose(string strTemp)
+        private static void logFileClose(string strMessage)
         {
-            Program.logIt(getVersionAndTime(strTemp));
+            Program.logIt(getVersionAndTime(strMessage));
 
             Program.logIt("***********************************************************************************************\n");
             if (logfile != null)
