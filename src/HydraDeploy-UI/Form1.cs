@@ -130,8 +130,7 @@ namespace HydraDeployUI
 
                 foreach (string key in args.Keys)
                 {
-                    string strTemp = string.Format("-{0}=\"{1}\"", key, escapeArgument(args[key]));
-                    sb.Append(strTemp);
+                    sb.Append(string.Format("-{0}=\"{1}\"", key, escapeArgument(args[key])));
                     sb.Append(" ");
                 }
 
@@ -200,12 +199,9 @@ namespace HydraDeployUI
         /// </summary>
         private static string getVersionAndTime(string str)
         {
-            string strValue = string.Empty;
             string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            DateTime time = DateTime.Now;
-            strValue = string.Format("{0} on {1} version is: {2}", str,
-                    time.ToString("yyyy/MM/dd  HH:mm:ss"), version);
-            return strValue;
+            return string.Format("{0} on {1} version is: {2}", str,
+                    DateTime.Now.ToString("yyyy/MM/dd  HH:mm:ss"), version);
         }
 
         /// <summary>
